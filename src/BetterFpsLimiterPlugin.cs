@@ -11,7 +11,7 @@ using UnityEngine;
 namespace BetterFpsLimiter
 {
     [BepInPlugin(PluginGUID, PluginName, PluginVersion)]
-    [BepInDependency("com.rune580.riskofoptions", BepInDependency.DependencyFlags.SoftDependency)]
+    [BepInDependency(RiskOfOptionsGUID, BepInDependency.DependencyFlags.SoftDependency)]
     public class BetterFpsLimiterPlugin : BaseUnityPlugin
     {
         public const string PluginGUID = "com.LANMETO.betterfpslimiter";
